@@ -29,7 +29,7 @@ namespace Dapper.Test
                 List<Dictionary<string, object>> dictList = conn.Query<Dictionary<string, object>>(sql).ToList();
                 //无参数的删除
                 sql = "delete from Teacher where Sex=#Sex#";
-                rev = conn.Execute(sql, (object)Sex.Boy);              
+                rev = conn.Execute(sql, Sex.Boy);              
                 //带参数的删除
                 sql = "delete from Student where Id=#Id# and Name=@Name and Name=@Name1";
                 var paramTable1 = new Hashtable();

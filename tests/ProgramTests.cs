@@ -71,7 +71,7 @@ namespace Dapper.Test.Tests
                 AddTeacher(conn, "t1", "li", Sex.Boy);
                 AddTeacher(conn, "t2", "zhao", Sex.Girl);
                 AddTeacher(conn, "t3", "wu", Sex.Boy);
-                Assert.Equal(2, conn.Execute("delete from Teacher where Sex=#Sex#", (object)Sex.Boy));
+                Assert.Equal(2, conn.Execute("delete from Teacher where Sex=#Sex#", Sex.Boy));
                 Assert.Equal(new[] { "zhao" }, conn.Query<Teacher>("select * from Teacher").Select(t => t.Name));
             }
         }
